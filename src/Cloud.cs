@@ -54,13 +54,13 @@ namespace Dinger
             MoveFlag++;
             CloudDropCycle++;
             // Every 23 updates the cloud sinks one step and, while MyTurnToCreateRain is set, adds
-            // one drop.
+            // one drop, up to the 100 that the drop arrays hold.
             if (CloudDropCycle == 23)
             {
                 CloudDropCycle = 0;
                 if (CloudDrop < 0) CloudDrop++;
 
-                if (MyTurnToCreateRain == true)
+                if ((MyTurnToCreateRain == true) && (RainDropCount < RainDropsX.Length))
                 {
                     RainDropCount++;
                     // Drop X is an offset of 0..74 inside the cloud. Drop Y starts between -500

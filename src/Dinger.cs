@@ -79,10 +79,10 @@ namespace Dinger
         private bool BonusEarned = false;
         private int BonusMessageTimer = 0;
         /// <summary>
-        /// The help overlays show while this is above 0. Every level start decrements it, so they
-        /// appear for the first three levels played.
+        /// The help overlays show while this is above 0. Every level start decrements it before
+        /// the level is drawn, so starting at 4 they appear for the first three levels played.
         /// </summary>
-        private int LevelsLeftForHelpMessage = 3;
+        private int LevelsLeftForHelpMessage = 4;
         private bool StartedPlayingRainLoop = false;
 
         private SoundEffect SFlip;
@@ -203,13 +203,13 @@ namespace Dinger
                 if (keyboardState.IsKeyDown(Keys.D1))
                     InitLevel1();
 
-                if (keyboardState.IsKeyDown(Keys.D2))
+                else if (keyboardState.IsKeyDown(Keys.D2))
                     InitLevel2();
 
-                if (keyboardState.IsKeyDown(Keys.D3))
+                else if (keyboardState.IsKeyDown(Keys.D3))
                     InitLevel3();
 
-                if (keyboardState.IsKeyDown(Keys.D4))
+                else if (keyboardState.IsKeyDown(Keys.D4))
                     InitLevel4();
 
                 if (TitleX >= 60) TitleX -= 20;
@@ -408,6 +408,7 @@ namespace Dinger
                     {
                         StartedPlayingRainLoop = false;
                         SoundLoopInstance.Stop();
+                        SoundLoopInstance.Dispose();
                         SoundLoopInstance = null;
                     }
 
@@ -416,6 +417,7 @@ namespace Dinger
                     if (SoundOn)
                     {
                         SoundLoopInstanceMusic.Stop();
+                        SoundLoopInstanceMusic.Dispose();
                         SoundLoopInstanceMusic = null;
                     }
                 }

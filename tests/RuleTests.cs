@@ -236,6 +236,9 @@ namespace Dinger.Tests
             Assert.Equal(-290, dropsY[0]);
             Run(cloud, 22);
             Assert.Equal(2, cloud.GetRainDrops());
+            // The drop arrays hold 100: a cloud left raining stops adding there.
+            Run(cloud, 23 * 100);
+            Assert.Equal(100, cloud.GetRainDrops());
         }
     }
 
