@@ -223,7 +223,7 @@ namespace Dinger
 
                 foreach (Girl G in GirlList)
                 {
-                    if ((G.Status == (int)GirlStatus.Waiting) || (G.Status == (int)GirlStatus.BackDoorRebound)) BusOccupied = true;
+                    if ((G.Status == (int)GirlStatus.GoingUp) || (G.Status == (int)GirlStatus.GoingDown)) BusOccupied = true;
                     if (G.Status == (int)GirlStatus.InBus) GirlsDone++;
                 }
 
@@ -264,7 +264,7 @@ namespace Dinger
                         // immediately close again.
                         if ((keyboardState.IsKeyDown(Keys.Up)) && (!BusOccupied) && (GirlsDone > 0))
                         {
-                            myBus.Status = (int)Status.DoorsOpening;
+                            myBus.Status = (int)Status.MovingUp;
                             // Bonus is judged on who is aboard at the moment the doors open,
                             // before anyone gets off.
                             CheckForBonus();
@@ -275,12 +275,12 @@ namespace Dinger
 
                 // During the door sequences the bus keeps creeping forward 6 per frame to pull up
                 // to the stop.
-                if (myBus.Status == (int)Status.DoorsOpening)
+                if (myBus.Status == (int)Status.MovingUp)
                 {
                     ScreenX += 6;
                 }
 
-                if (myBus.Status == (int)Status.DroppingOff)
+                if (myBus.Status == (int)Status.PullingUpToDoor)
                 {
                     ScreenX += 6;
 
@@ -289,17 +289,17 @@ namespace Dinger
                     if ((ScreenX >= 3570) && (ScreenX< 4000))
                     {
                         ScreenX = 3570;
-                        myBus.Status = (int)Status.DoorsOpen;
+                        myBus.Status = (int)Status.Unloading;
                     }
 
                     if ((ScreenX >= 8640) && (ScreenX < 9000))
                     {
                         ScreenX = 8640;
-                        myBus.Status = (int)Status.DoorsOpen;
+                        myBus.Status = (int)Status.Unloading;
                     }
                 }
 
-                if (myBus.Status == (int)Status.DoorsClosing)
+                if (myBus.Status == (int)Status.MovingDown)
                 {
                     ScreenX += 6;
                 }
@@ -321,7 +321,7 @@ namespace Dinger
                 if ((myBus.BackDoorIsOpen) && (BackDoorTimer == 0))
                     SendGirlsOutBackDoor();
 
-                if (myBus.Status == (int)Status.DoorsOpen)
+                if (myBus.Status == (int)Status.Unloading)
                     MoveGirlsOffBus();
 
                 if (GameLevel == 4)
@@ -1229,7 +1229,7 @@ namespace Dinger
         }
 
         /// <summary>
-        /// Only one waiting girl at a time is the target: the one with the smallest Y, and the
+        /// Only one climbing girl at a time is the target: the one with the smallest Y, and the
         /// first in the list on a tie.
         /// </summary>
         void SetGirlTarget()
@@ -1242,7 +1242,7 @@ namespace Dinger
             {
                 G.IAmTarget = false;
 
-                if (G.Status == (int)GirlStatus.Waiting)
+                if (G.Status == (int)GirlStatus.GoingUp)
                 {
                     if (G.Y < Lowest)
                     {
@@ -1255,7 +1255,7 @@ namespace Dinger
             {
                 foreach (Girl G in GirlList)
                 {
-                    if (G.Status == (int)GirlStatus.Waiting)
+                    if (G.Status == (int)GirlStatus.GoingUp)
                     {
                         if ((G.Y == Lowest) && (!TargetIsSet))
                         {
@@ -1301,27 +1301,27 @@ namespace Dinger
         }
 
         /// <summary>
-        /// Lets girls off one at a time, waiting while one is still at the back of the bus. Once
+        /// Lets girls off one at a time, waiting while one is still stepping down. Once
         /// nobody is inside or leaving, the doors close, or the level ends if no wanted girls
         /// remain.
         /// </summary>
         void MoveGirlsOffBus()
         {
             int InBus = 0;
-            int BackOfBus = 0;
-            int MoveOff = 0;
-            int GoingHome = 0;
+            int DepartingA = 0;
+            int DepartingB = 0;
+            int DepartingC = 0;
             Boolean AnyGirlsMoved = false;
 
             foreach (Girl G in GirlList)
             {
                 if (G.Status == (int)GirlStatus.InBus) InBus++;
-                if (G.Status == (int)GirlStatus.BackOfBus) BackOfBus++;
-                if (G.Status == (int)GirlStatus.MovingOffBus) MoveOff++;
-                if (G.Status == (int)GirlStatus.GoingHome) GoingHome++;
+                if (G.Status == (int)GirlStatus.DepartingA) DepartingA++;
+                if (G.Status == (int)GirlStatus.DepartingB) DepartingB++;
+                if (G.Status == (int)GirlStatus.DepartingC) DepartingC++;
             }
 
-            if ((InBus > 0) && (BackOfBus == 0))
+            if ((InBus > 0) && (DepartingA == 0))
             {
                 foreach (Girl G in GirlList)
                 {
@@ -1334,10 +1334,10 @@ namespace Dinger
 
             }
 
-            if ((InBus == 0) && (BackOfBus == 0) && (MoveOff == 0) && (GoingHome == 0))
+            if ((InBus == 0) && (DepartingA == 0) && (DepartingB == 0) && (DepartingC == 0))
             {
                 if (ScoreLineGirlsLeft > 0)
-                    myBus.Status = (int)Status.DoorsClosing;
+                    myBus.Status = (int)Status.MovingDown;
                 else
                 {
                     // Guards against replaying the end sound every frame.
@@ -1440,7 +1440,7 @@ namespace Dinger
                         // Puts the girl at the rear door, 280 ahead of the scroll position, so she
                         // bounces off there.
                         G.X = ScreenX + 280;
-                        G.Status = (int)GirlStatus.BackDoorRebound;
+                        G.Status = (int)GirlStatus.GoingDown;
                         BackDoorTimer = 100;
                     }
                 }
@@ -1453,7 +1453,7 @@ namespace Dinger
                     if (G.ID == MinID)
                     {
                         G.X = ScreenX + 280;
-                        G.Status = (int)GirlStatus.BackDoorRebound;
+                        G.Status = (int)GirlStatus.GoingDown;
                         BackDoorTimer = 100;
                     }
                 }
@@ -1475,11 +1475,11 @@ namespace Dinger
 
             foreach (Girl X in GirlList)
             {
-                if ((X.Status == (int)GirlStatus.MovingDown) && (!X.GotRainedOn))
+                if ((X.Status == (int)GirlStatus.Walking) && (!X.GotRainedOn))
                 {
                     foreach (Girl Y in GirlList)
                     {
-                        if ((Y.ID != X.ID) && (Y.Direction == X.Direction) && (Y.Status == (int)GirlStatus.MovingDown) && (!Y.IShouldWait))
+                        if ((Y.ID != X.ID) && (Y.Direction == X.Direction) && (Y.Status == (int)GirlStatus.Walking) && (!Y.IShouldWait))
                         {
                             if ((Y.Direction == 1) && (Y.X > X.X - 30) && (Y.X <= X.X))
                                 X.IShouldWait = true;

@@ -1,32 +1,32 @@
 namespace Dinger
 {
     /// <summary>
-    /// Bus states as Dinger names them. Each value is the matching Bus.STATUS_ constant, since
-    /// Dinger casts them to int and compares them with Bus.Status.
+    /// Bus states. Each value is the matching Bus.STATUS_ constant, since Dinger casts them to
+    /// int and compares them with Bus.Status.
     /// </summary>
     public enum Status
     {
         NotMoving = Bus.STATUS_STOPPED,
         MovingRight = Bus.STATUS_MOVING_FORWARD,
         MovingLeft = Bus.STATUS_MOVING_BACKWARD,
-        DoorsOpening = Bus.STATUS_MOVING_UP,
-        DroppingOff = Bus.STATUS_PULLING_UP_TO_DOOR,
-        DoorsOpen = Bus.STATUS_UNLOADING,
-        DoorsClosing = Bus.STATUS_MOVING_DOWN
+        MovingUp = Bus.STATUS_MOVING_UP,
+        PullingUpToDoor = Bus.STATUS_PULLING_UP_TO_DOOR,
+        Unloading = Bus.STATUS_UNLOADING,
+        MovingDown = Bus.STATUS_MOVING_DOWN
     }
 
     /// <summary>
-    /// Girl states as Dinger names them, with the values of the matching Girl.STATUS_ constants.
+    /// Girl states, with the values of the matching Girl.STATUS_ constants.
     /// </summary>
     public enum GirlStatus
     {
-        MovingDown = Girl.STATUS_WALKING,
-        Waiting = Girl.STATUS_GOING_UP,
-        BackDoorRebound = Girl.STATUS_GOING_DOWN,
+        Walking = Girl.STATUS_WALKING,
+        GoingUp = Girl.STATUS_GOING_UP,
+        GoingDown = Girl.STATUS_GOING_DOWN,
         InBus = Girl.STATUS_ON_THE_BUS,
-        BackOfBus = Girl.STATUS_DEPARTINGA,
-        MovingOffBus = Girl.STATUS_DEPARTINGB,
-        GoingHome = Girl.STATUS_DEPARTINGC
+        DepartingA = Girl.STATUS_DEPARTINGA,
+        DepartingB = Girl.STATUS_DEPARTINGB,
+        DepartingC = Girl.STATUS_DEPARTINGC
     }
 
     /// <summary>

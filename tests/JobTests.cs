@@ -178,7 +178,7 @@ namespace Dinger.Tests
             Assert.Equal(3480, F.Get<int>("ScreenX"));
             F.Step(15);
             Assert.Equal(3570, F.Get<int>("ScreenX"));
-            Assert.Equal((int)Status.DoorsOpen, F.Bus.Status);
+            Assert.Equal((int)Status.Unloading, F.Bus.Status);
             Assert.Equal(1, riders.Count(g => g.Status == Girl.STATUS_DEPARTINGA));
 
             F.Step(300);

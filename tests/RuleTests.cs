@@ -322,7 +322,7 @@ namespace Dinger.Tests
             Assert.Equal((int)Status.NotMoving, F.Bus.Status);
             F.Set("ScreenX", 8450);
             F.Step(1, Keys.Up);
-            Assert.Equal((int)Status.DoorsOpening, F.Bus.Status);
+            Assert.Equal((int)Status.MovingUp, F.Bus.Status);
         }
 
         [Fact]
