@@ -178,12 +178,12 @@ namespace Dinger
             int GirlsLeft = 0;
             // Girls currently inside the bus. 20 is the capacity shown on the HUD and used for the
             // full sign.
-            int GirlsDone = 0;
+            int GirlsOnBus = 0;
             // Wanted girls who have been picked up, counted from InBus onward: the target look, or
             // no umbrella in level 4.
-            int GirlsLeftToRight = 0;
+            int CountGood = 0;
             // Unwanted girls who have been picked up.
-            int GirlsCount = 0;
+            int CountBad = 0;
             Boolean RaindropEnable = false;
 
             // Raindrops only affect girls once the level 4 rain has built up to 80.
@@ -224,11 +224,11 @@ namespace Dinger
                 foreach (Girl G in GirlList)
                 {
                     if ((G.Status == (int)GirlStatus.GoingUp) || (G.Status == (int)GirlStatus.GoingDown)) BusOccupied = true;
-                    if (G.Status == (int)GirlStatus.InBus) GirlsDone++;
+                    if (G.Status == (int)GirlStatus.InBus) GirlsOnBus++;
                 }
 
                 // The bus counts as full at 20 riders.
-                if (GirlsDone < 20)
+                if (GirlsOnBus < 20)
                     ShowBusFullSign = false;
                 else
                     ShowBusFullSign = true;
@@ -262,7 +262,7 @@ namespace Dinger
                     {
                         // There must be someone aboard. Otherwise the doors would open and
                         // immediately close again.
-                        if ((keyboardState.IsKeyDown(Keys.Up)) && (!BusOccupied) && (GirlsDone > 0))
+                        if ((keyboardState.IsKeyDown(Keys.Up)) && (!BusOccupied) && (GirlsOnBus > 0))
                         {
                             myBus.Status = (int)Status.MovingUp;
                             // Bonus is judged on who is aboard at the moment the doors open,
@@ -344,16 +344,16 @@ namespace Dinger
                         if (GameLevel == 4)
                         {
                             if (!G.HasUmbrella)
-                                GirlsLeftToRight++; 
+                                CountGood++; 
                             else
-                                GirlsCount++;
+                                CountBad++;
                         }
                         else
                         {
                             if (G.GirlPattern == TargetGirlPattern)
-                                GirlsLeftToRight++;
+                                CountGood++;
                             else
-                                GirlsCount++;
+                                CountBad++;
                         }
                     }
                     else
@@ -390,15 +390,15 @@ namespace Dinger
                         SoundLoopInstanceMusic.Stop();
                 }
 
-                Boolean AdvanceToNextLevel = false;
+                Boolean ReturnToTitle = false;
                 // Escape always leaves the level, while Space only works after completion. Both
                 // return to the title, where TitleX 800 and counter 40 replay a shorter intro.
                 if ((!PreviousEscapeDown) && (keyboardState.IsKeyDown(Keys.Escape)))
-                    AdvanceToNextLevel = true;
+                    ReturnToTitle = true;
                 if ((LevelIsDone) && (keyboardState.IsKeyDown(Keys.Space)))
-                    AdvanceToNextLevel = true;
+                    ReturnToTitle = true;
 
-                if (AdvanceToNextLevel)
+                if (ReturnToTitle)
                 {
                     GameLevel = 0;
                     TitleX = 800;
@@ -446,10 +446,10 @@ namespace Dinger
                 }
 
                 // Copied for Draw, which runs separately and must not recount.
-                ScoreLineGirlOnBusTotal = GirlsDone;
+                ScoreLineGirlOnBusTotal = GirlsOnBus;
                 ScoreLineGirlsLeft = GirlsLeft;
-                ScoreLineCountBad = GirlsCount;
-                ScoreLineCountGood = GirlsLeftToRight;
+                ScoreLineCountBad = CountBad;
+                ScoreLineCountGood = CountGood;
 
             }
 
@@ -592,7 +592,7 @@ namespace Dinger
         /// </summary>
         private void CreateGirls( int prmGirls, int prmDistanceApart )
         {
-            int Randon;
+            int RandomNumber;
             int XCounter;
             int XCount = 0;
             XCounter = 0;
@@ -603,8 +603,8 @@ namespace Dinger
                 NewGirl.ID = XCount;
 
                 // Even split between directions 1 and 2.
-                Randon = GlobalRandom.Next(50);
-                if (Randon < 25)
+                RandomNumber = GlobalRandom.Next(50);
+                if (RandomNumber < 25)
                     NewGirl.Direction = 1;
                 else
                     NewGirl.Direction = 2;
@@ -617,8 +617,8 @@ namespace Dinger
                 // need about 100 units per direction lane, which the 10000 length allows.
                 while (SeeItsTooCloseToAnotherGirl)
                 {
-                    Randon = GlobalRandom.Next(10000);
-                    NewGirl.X = Randon;
+                    RandomNumber = GlobalRandom.Next(10000);
+                    NewGirl.X = RandomNumber;
 
                     SeeItsTooCloseToAnotherGirl = false;
                     foreach (Girl G in GirlList)
@@ -635,17 +635,17 @@ namespace Dinger
                 // In level 4 the look is purely random, 1 to 4 with equal odds.
                 if (GameLevel == 4)
                 {
-                    Randon = GlobalRandom.Next(80);
-                    if (Randon < 20) 
+                    RandomNumber = GlobalRandom.Next(80);
+                    if (RandomNumber < 20) 
                         NewGirl.GirlPattern = 1;
 
-                    if ((Randon >= 20) && (Randon < 40)) 
+                    if ((RandomNumber >= 20) && (RandomNumber < 40)) 
                         NewGirl.GirlPattern = 2;
 
-                    if ((Randon >= 40) && (Randon < 60)) 
+                    if ((RandomNumber >= 40) && (RandomNumber < 60)) 
                         NewGirl.GirlPattern = 3;
 
-                    if (Randon >= 60)
+                    if (RandomNumber >= 60)
                         NewGirl.GirlPattern = 4;
 
                 }
@@ -662,17 +662,17 @@ namespace Dinger
                         Boolean BadGirlPatternImage = true;
                         while (BadGirlPatternImage)
                         {
-                            Randon = GlobalRandom.Next(80);
-                            if (Randon < 20)
+                            RandomNumber = GlobalRandom.Next(80);
+                            if (RandomNumber < 20)
                                 NewGirl.GirlPattern = 1;
 
-                            if ((Randon >= 20) && (Randon < 40))
+                            if ((RandomNumber >= 20) && (RandomNumber < 40))
                                 NewGirl.GirlPattern = 2;
 
-                            if ((Randon >= 40) && (Randon < 60))
+                            if ((RandomNumber >= 40) && (RandomNumber < 60))
                                 NewGirl.GirlPattern = 3;
 
-                            if (Randon >= 60)
+                            if (RandomNumber >= 60)
                                 NewGirl.GirlPattern = 4;
 
                             BadGirlPatternImage = false;
@@ -685,16 +685,16 @@ namespace Dinger
 
                 // Next(70) gives 0 to 69, and subtracting 7 down to at most 7 yields 0 to 7, where
                 // 0 and 7 are each about half as likely as 1 to 6.
-                Randon = GlobalRandom.Next(70);
-                while (Randon > 7)
+                RandomNumber = GlobalRandom.Next(70);
+                while (RandomNumber > 7)
                 {
-                    Randon -= 7;
+                    RandomNumber -= 7;
                 }
 
                 if ((GameLevel == 4) && (XCounter < TargetLimit))
                     NewGirl.HasUmbrella = true;
 
-                NewGirl.Initialize(Randon);
+                NewGirl.Initialize(RandomNumber);
 
                 GirlList.Add(NewGirl);
                 XCounter++;
@@ -707,14 +707,14 @@ namespace Dinger
         /// </summary>
         private void CreateNinjas(int prmNinjas, int prmDistanceApart)
         {
-            int Randon;
+            int RandomNumber;
             int XCounter = 0;
             while (XCounter < prmNinjas)
             {
                 Ninja NewNinja = new Ninja(this);
 
-                Randon = GlobalRandom.Next(50);
-                if (Randon < 25)
+                RandomNumber = GlobalRandom.Next(50);
+                if (RandomNumber < 25)
                     NewNinja.Direction = 1;
                 else
                     NewNinja.Direction = 2;
@@ -723,8 +723,8 @@ namespace Dinger
 
                 while (SeeItsTooCloseToAnotherNinja)
                 {
-                    Randon = GlobalRandom.Next(10000);
-                    NewNinja.X = Randon;
+                    RandomNumber = GlobalRandom.Next(10000);
+                    NewNinja.X = RandomNumber;
 
                     SeeItsTooCloseToAnotherNinja = false;
                     foreach (Girl G in GirlList)
@@ -743,13 +743,13 @@ namespace Dinger
                         SeeItsTooCloseToAnotherNinja = true;
                 }
 
-                Randon = GlobalRandom.Next(40);
-                while (Randon > 4)
+                RandomNumber = GlobalRandom.Next(40);
+                while (RandomNumber > 4)
                 {
-                    Randon -= 4;
+                    RandomNumber -= 4;
                 }
 
-                NewNinja.Initialize(Randon);
+                NewNinja.Initialize(RandomNumber);
 
                 NinjaList.Add(NewNinja);
                 XCounter++;
@@ -762,44 +762,44 @@ namespace Dinger
         /// </summary>
         private void CreateClouds(int prmClouds)
         {
-            int Randon;
+            int RandomNumber;
             int XCounter = 0;
             while (XCounter < prmClouds)
             {
                 Cloud NewCloud = new Cloud(this);
 
-                Randon = GlobalRandom.Next(50);
-                if (Randon < 25)
+                RandomNumber = GlobalRandom.Next(50);
+                if (RandomNumber < 25)
                     NewCloud.Direction = 1;
                 else
                     NewCloud.Direction = 2;
 
-                Randon = GlobalRandom.Next(60);
-                if (Randon < 20) 
+                RandomNumber = GlobalRandom.Next(60);
+                if (RandomNumber < 20) 
                     NewCloud.Pattern = 1;
 
-                if ((Randon >= 20) && (Randon < 40)) 
+                if ((RandomNumber >= 20) && (RandomNumber < 40)) 
                     NewCloud.Pattern = 2;
 
-                if (Randon >= 40) 
+                if (RandomNumber >= 40) 
                     NewCloud.Pattern = 3;
 
-                Randon = GlobalRandom.Next(10000);
-                NewCloud.X = Randon;
+                RandomNumber = GlobalRandom.Next(10000);
+                NewCloud.X = RandomNumber;
 
-                Randon = GlobalRandom.Next(50);
-                NewCloud.Y = 25 + Randon;
+                RandomNumber = GlobalRandom.Next(50);
+                NewCloud.Y = 25 + RandomNumber;
 
-                Randon = GlobalRandom.Next(100);
-                NewCloud.MyColor = 150 + Randon;
+                RandomNumber = GlobalRandom.Next(100);
+                NewCloud.MyColor = 150 + RandomNumber;
 
-                Randon = GlobalRandom.Next(7);
-                NewCloud.Speed = 1 + Randon;
+                RandomNumber = GlobalRandom.Next(7);
+                NewCloud.Speed = 1 + RandomNumber;
                 
-                Randon = GlobalRandom.Next(40);
-                while (Randon > 4)
+                RandomNumber = GlobalRandom.Next(40);
+                while (RandomNumber > 4)
                 {
-                    Randon -= 4;
+                    RandomNumber -= 4;
                 }
 
                 // Clouds share the game's Random rather than making their own. Separate Randoms
@@ -1362,8 +1362,8 @@ namespace Dinger
         /// </summary>
         void CheckForBonus()
         {
-            int GirlsCount = 0;
-            int GirlsLeftToRight = 0;
+            int CountBad = 0;
+            int CountGood = 0;
 
             foreach (Girl G in GirlList)
             {
@@ -1371,23 +1371,23 @@ namespace Dinger
                     if (GameLevel == 4)
                     {
                         if (!G.HasUmbrella)
-                            GirlsLeftToRight++;
+                            CountGood++;
                         else
-                            GirlsCount++;
+                            CountBad++;
                     }
                     else
                     {
                         if (G.GirlPattern == TargetGirlPattern)
-                            GirlsLeftToRight++;
+                            CountGood++;
                         else
-                            GirlsCount++;
+                            CountBad++;
                     }
             }
 
-            if (GirlsCount == 0)
+            if (CountBad == 0)
             {
-                if (GirlsLeftToRight == TargetLimit) BonusEarned = true;
-                if (GirlsLeftToRight == 20) BonusEarned = true;
+                if (CountGood == TargetLimit) BonusEarned = true;
+                if (CountGood == 20) BonusEarned = true;
             }
         }
 
@@ -1397,8 +1397,8 @@ namespace Dinger
         /// </summary>
         private void SendGirlsOutBackDoor()
         {
-            int MaxID = 0;
-            int MinID = 0;
+            int BadGirlID = 0;
+            int GoodGirlID = 0;
             Boolean ItsAGoodGirl = false;
 
             foreach (Girl G in GirlList)
@@ -1421,21 +1421,21 @@ namespace Dinger
                     }
                     if (ItsAGoodGirl)
                     {
-                        if (MinID == 0) MinID = G.ID;
+                        if (GoodGirlID == 0) GoodGirlID = G.ID;
                     }
                     else
                     {
-                        if (MaxID == 0) MaxID = G.ID;
+                        if (BadGirlID == 0) BadGirlID = G.ID;
                     }
 
                 }
             }
 
-            if (MaxID > 0)
+            if (BadGirlID > 0)
             {
                 foreach (Girl G in GirlList)
                 {
-                    if (G.ID == MaxID)
+                    if (G.ID == BadGirlID)
                     {
                         // Puts the girl at the rear door, 280 ahead of the scroll position, so she
                         // bounces off there.
@@ -1446,11 +1446,11 @@ namespace Dinger
                 }
             }
 
-            if ((MaxID == 0) && (MinID > 0))
+            if ((BadGirlID == 0) && (GoodGirlID > 0))
             {
                 foreach (Girl G in GirlList)
                 {
-                    if (G.ID == MinID)
+                    if (G.ID == GoodGirlID)
                     {
                         G.X = ScreenX + 280;
                         G.Status = (int)GirlStatus.GoingDown;
@@ -1468,24 +1468,24 @@ namespace Dinger
         /// </summary>
         private void SetGirlShouldWait()
         {
-            foreach (Girl X in GirlList)
+            foreach (Girl G in GirlList)
             {
-                X.IShouldWait = false;
+                G.IShouldWait = false;
             }
 
-            foreach (Girl X in GirlList)
+            foreach (Girl G in GirlList)
             {
-                if ((X.Status == (int)GirlStatus.Walking) && (!X.GotRainedOn))
+                if ((G.Status == (int)GirlStatus.Walking) && (!G.GotRainedOn))
                 {
-                    foreach (Girl Y in GirlList)
+                    foreach (Girl Other in GirlList)
                     {
-                        if ((Y.ID != X.ID) && (Y.Direction == X.Direction) && (Y.Status == (int)GirlStatus.Walking) && (!Y.IShouldWait))
+                        if ((Other.ID != G.ID) && (Other.Direction == G.Direction) && (Other.Status == (int)GirlStatus.Walking) && (!Other.IShouldWait))
                         {
-                            if ((Y.Direction == 1) && (Y.X > X.X - 30) && (Y.X <= X.X))
-                                X.IShouldWait = true;
+                            if ((Other.Direction == 1) && (Other.X > G.X - 30) && (Other.X <= G.X))
+                                G.IShouldWait = true;
 
-                            if ((Y.Direction == 2) && (Y.X >= X.X) && (Y.X < X.X + 30))
-                                X.IShouldWait = true;
+                            if ((Other.Direction == 2) && (Other.X >= G.X) && (Other.X < G.X + 30))
+                                G.IShouldWait = true;
                         }
                     }
                 }
@@ -1505,24 +1505,24 @@ namespace Dinger
         }
 
         /// <summary>
-        /// Builds a radius×radius texture with a white disc of diameter radius on black. The index
-        /// x*radius+y fills the array column by column, which is fine for this symmetric shape.
+        /// Builds a diameter×diameter texture with a white disc on black. The index x*diameter+y
+        /// fills the array column by column, which is fine for this symmetric shape.
         /// </summary>
-        private Texture2D createCircleText(int radius)
+        private Texture2D CreateCircleTexture(int diameter)
         {    
-            Texture2D texture = new Texture2D(GraphicsDevice, radius, radius);
-            Color[] colorData = new Color[radius * radius];
+            Texture2D texture = new Texture2D(GraphicsDevice, diameter, diameter);
+            Color[] colorData = new Color[diameter * diameter];
  
-            float diam = radius / 2f;
-            float diamsq = diam * diam;
+            float radius = diameter / 2f;
+            float radiusSquared = radius * radius;
  
-            for (int x = 0; x < radius; x++)
+            for (int x = 0; x < diameter; x++)
             {
-                for (int y = 0; y < radius; y++)
+                for (int y = 0; y < diameter; y++)
                 {
-                    int index = x * radius + y;
-                    Vector2 pos = new Vector2(x - diam, y - diam);
-                    if (pos.LengthSquared() <= diamsq)
+                    int index = x * diameter + y;
+                    Vector2 pos = new Vector2(x - radius, y - radius);
+                    if (pos.LengthSquared() <= radiusSquared)
                     {
                         colorData[index] = Color.White;
                     }
