@@ -594,13 +594,11 @@ namespace Dinger
         {
             int RandomNumber;
             int XCounter;
-            int XCount = 0;
             XCounter = 0;
             while( XCounter < prmGirls )
             {
                 Girl NewGirl = new Girl(this);
-                XCount++;
-                NewGirl.ID = XCount;
+                NewGirl.ID = XCounter + 1;
 
                 // Even split between directions 1 and 2.
                 RandomNumber = GlobalRandom.Next(50);
@@ -1108,63 +1106,61 @@ namespace Dinger
         /// </summary>
         private void DrawBackground()
         {
-            int X = 0;
-            int Y = 0;
-            Vector2 FontPos = new Vector2(X, Y);
+            Vector2 Position = new Vector2(0, 0);
             if (ScreenX >= 9200)
             {
-                FontPos.Y = 0;
-                FontPos.X = (ScreenX - 10000)*-1;
-                spriteBatch.Draw(Street1, FontPos, Color.White);
+                Position.Y = 0;
+                Position.X = (ScreenX - 10000)*-1;
+                spriteBatch.Draw(Street1, Position, Color.White);
             }
 
             if ((ScreenX <= 2000) && (ScreenX >= -1200))
             {
-                FontPos.Y = 0;
-                FontPos.X = (ScreenX) * -1;
-                spriteBatch.Draw(Street1, FontPos, Color.White);
+                Position.Y = 0;
+                Position.X = (ScreenX) * -1;
+                spriteBatch.Draw(Street1, Position, Color.White);
             }
 
             if ((ScreenX <= 4000) && (ScreenX >= 1200))
             {
-                FontPos.Y = 0;
-                FontPos.X = (ScreenX - 2000) * -1;
-                spriteBatch.Draw(Street2, FontPos, Color.White);
+                Position.Y = 0;
+                Position.X = (ScreenX - 2000) * -1;
+                spriteBatch.Draw(Street2, Position, Color.White);
             }
 
             if ((ScreenX <= 6000) && (ScreenX >= 3200))
             {
-                FontPos.Y = 0;
-                FontPos.X = (ScreenX - 4000) * -1;
-                spriteBatch.Draw(Street3, FontPos, Color.White);
+                Position.Y = 0;
+                Position.X = (ScreenX - 4000) * -1;
+                spriteBatch.Draw(Street3, Position, Color.White);
                 // The signs sit at the stops, Street3 plus 30 and Street5 plus 1100, and are
                 // placed lower in level 4.
-                if (GameLevel == 4) FontPos.Y = FontPos.Y + 150; else FontPos.Y = FontPos.Y + 90;
-                FontPos.X = FontPos.X + 30;
-                if (GameLevel == 1) spriteBatch.Draw(Sign1, FontPos, Color.White);
-                if (GameLevel == 2) spriteBatch.Draw(Sign2, FontPos, Color.White);
-                if (GameLevel == 3) spriteBatch.Draw(Sign3, FontPos, Color.White);
-                if (GameLevel == 4) spriteBatch.Draw(Sign4, FontPos, Color.White);
+                if (GameLevel == 4) Position.Y = Position.Y + 150; else Position.Y = Position.Y + 90;
+                Position.X = Position.X + 30;
+                if (GameLevel == 1) spriteBatch.Draw(Sign1, Position, Color.White);
+                if (GameLevel == 2) spriteBatch.Draw(Sign2, Position, Color.White);
+                if (GameLevel == 3) spriteBatch.Draw(Sign3, Position, Color.White);
+                if (GameLevel == 4) spriteBatch.Draw(Sign4, Position, Color.White);
             }
 
             if ((ScreenX <= 8000) && (ScreenX >= 5200))
             {
-                FontPos.Y = 0;
-                FontPos.X = (ScreenX - 6000) * -1;
-                spriteBatch.Draw(Street4, FontPos, Color.White);
+                Position.Y = 0;
+                Position.X = (ScreenX - 6000) * -1;
+                spriteBatch.Draw(Street4, Position, Color.White);
             }
 
             if ((ScreenX <= 10000) && (ScreenX >= 7200))
             {
-                FontPos.Y = 0;
-                FontPos.X = (ScreenX - 8000) * -1;
-                spriteBatch.Draw(Street5, FontPos, Color.White);
-                if (GameLevel == 4) FontPos.Y = FontPos.Y + 150; else FontPos.Y = FontPos.Y + 90;
-                FontPos.X = FontPos.X + 1100;
-                if (GameLevel == 1) spriteBatch.Draw(Sign1, FontPos, Color.White);
-                if (GameLevel == 2) spriteBatch.Draw(Sign2, FontPos, Color.White);
-                if (GameLevel == 3) spriteBatch.Draw(Sign3, FontPos, Color.White);
-                if (GameLevel == 4) spriteBatch.Draw(Sign4, FontPos, Color.White);
+                Position.Y = 0;
+                Position.X = (ScreenX - 8000) * -1;
+                spriteBatch.Draw(Street5, Position, Color.White);
+                if (GameLevel == 4) Position.Y = Position.Y + 150; else Position.Y = Position.Y + 90;
+                Position.X = Position.X + 1100;
+                if (GameLevel == 1) spriteBatch.Draw(Sign1, Position, Color.White);
+                if (GameLevel == 2) spriteBatch.Draw(Sign2, Position, Color.White);
+                if (GameLevel == 3) spriteBatch.Draw(Sign3, Position, Color.White);
+                if (GameLevel == 4) spriteBatch.Draw(Sign4, Position, Color.White);
             }
 
         }
